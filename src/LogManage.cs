@@ -199,10 +199,10 @@ public class LogManage : MonoBehaviour
                         using (StreamWriter t = File.CreateText(filePathBackup))
                         {
                             string line = string.Empty;
-                            // The new file begins with two plain lines: the old length and the cut
-                            // size.
-                            t.WriteLine(sr.BaseStream.Length);
-                            t.WriteLine(cutSize);
+                            // The new file begins with two lines, the old length and the cut size,
+                            // encrypted as the log lines are when a key is set.
+                            t.WriteLine(string.IsNullOrEmpty(key) ? sr.BaseStream.Length.ToString() : LanmeLor.Memory.EngineTools.EncryptDES(sr.BaseStream.Length.ToString(), key));
+                            t.WriteLine(string.IsNullOrEmpty(key) ? cutSize.ToString() : LanmeLor.Memory.EngineTools.EncryptDES(cutSize.ToString(), key));
                             while ((line = sr.ReadLine()) != null)
                             {
                                 // Position counts bytes the reader has buffered, not bytes of
