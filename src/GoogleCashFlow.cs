@@ -82,16 +82,14 @@ public class GoogleCashFlow : AbstractCashFlow {
             return;
         }
 
-        if (GoogleIAB.areSubscriptionsSupported())
-        {
-            Debug.Log("[googleIAB] BuyProduct:" + productID);
-
-            GoogleIAB.purchaseProduct(productID);
-        }
-        else
+        if (!GoogleIAB.areSubscriptionsSupported())
         {
             Debug.Log("[googleIAB] areSubscriptionsSupported = false");
         }
+
+        Debug.Log("[googleIAB] BuyProduct:" + productID);
+
+        GoogleIAB.purchaseProduct(productID);
     }
     #endregion
 
@@ -200,7 +198,10 @@ public class GoogleCashFlow : AbstractCashFlow {
         
         if (MobileCashFlowResult != null)
         {
-            UIVip.SendMessage("BeginSavePoint", purchase);
+            if (UIVip != null)
+            {
+                UIVip.SendMessage("BeginSavePoint", purchase);
+            }
             MobileCashFlowResult("purchaseSucceededEvent", purchase);
         }
     }
@@ -213,7 +214,10 @@ public class GoogleCashFlow : AbstractCashFlow {
         if (uiVip == null)
         {
             uiVip = GameObject.Find("UIVIP");
-            uiVip.SendMessage("CloseWait");
+            if (uiVip != null)
+            {
+                uiVip.SendMessage("CloseWait");
+            }
         }
         else
         {
@@ -249,7 +253,10 @@ public class GoogleCashFlow : AbstractCashFlow {
         if (uiVip == null)
         {
             uiVip = GameObject.Find("UIVIP");
-            uiVip.SendMessage("CloseWait");
+            if (uiVip != null)
+            {
+                uiVip.SendMessage("CloseWait");
+            }
         }
         else
         {
@@ -270,7 +277,8 @@ public class GoogleCashFlow : AbstractCashFlow {
         Debug.Log("[googleIAB] OriginalJson:" + Purchase.originalJson);
         Debug.Log("[googleIAB] Signature:" + Purchase.signature);
 
-        StartCoroutine(CashFlowWebService(CreateGoogleOrder(Purchase.originalJson, Purchase.signature), callbackBuySuccess, callbackWebServiceResult));
+        // Purchase is set again when the answer comes, as another purchase may be checked meanwhile.
+        StartCoroutine(CashFlowWebService(CreateGoogleOrder(Purchase.originalJson, Purchase.signature), () => { Purchase = ipurchase; callbackBuySuccess(); }, text => { Purchase = ipurchase; callbackWebServiceResult(text); }));
     }
 
     /// <summary>
@@ -279,7 +287,10 @@ public class GoogleCashFlow : AbstractCashFlow {
     protected virtual void callbackBuySuccess()
     {
         Debug.Log("[googleIAB] callbackBuySuccess");
-        UIVip.SendMessage("TalkingDataSaveSucess");
+        if (UIVip != null)
+        {
+            UIVip.SendMessage("TalkingDataSaveSucess");
+        }
         // 把物品丟去消耗(讓Google知道此次訂單已由CP處理)
         GoogleIAB.consumeProduct(Purchase.productId);
     }
