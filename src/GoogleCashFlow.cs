@@ -76,7 +76,7 @@ public class GoogleCashFlow : AbstractCashFlow {
     /// <param name="productID">物品ID</param>
     public override void BuyProduct(string productID)
     {
-        if (IsInit!=true)
+        if (!IsInit)
         {
             Debug.Log("[googleIAB] isInit = false");
             return;
@@ -270,15 +270,15 @@ public class GoogleCashFlow : AbstractCashFlow {
     }
     #endregion
 
-    protected virtual void VerificationPurchase(GooglePurchase ipurchase)
+    protected virtual void VerificationPurchase(GooglePurchase purchase)
     {
-        this.Purchase = ipurchase;
+        this.Purchase = purchase;
         Debug.Log("[googleIAB] productId:" + Purchase.productId);
         Debug.Log("[googleIAB] OriginalJson:" + Purchase.originalJson);
         Debug.Log("[googleIAB] Signature:" + Purchase.signature);
 
         // Purchase is set again when the answer comes, as another purchase may be checked meanwhile.
-        StartCoroutine(CashFlowWebService(CreateGoogleOrder(Purchase.originalJson, Purchase.signature), () => { Purchase = ipurchase; callbackBuySuccess(); }, text => { Purchase = ipurchase; callbackWebServiceResult(text); }));
+        StartCoroutine(CashFlowWebService(CreateGoogleOrder(Purchase.originalJson, Purchase.signature), () => { Purchase = purchase; callbackBuySuccess(); }, text => { Purchase = purchase; callbackWebServiceResult(text); }));
     }
 
     /// <summary>
