@@ -98,13 +98,13 @@ public class LogManage : MonoBehaviour
 
         for (int i = 0; i < arrLine.Length; i++)
         {
-            text[i] = LanmeLor.Memory.EngineTools.DecryptDES((string)arrLine[i], Instance.key);
+            text[i] = LanmeLor.Memory.EngineTools.DecryptDES(arrLine[i], Instance.key);
         }
 
         if (!File.Exists(outputFile))
         {
-            StreamWriter t = File.CreateText(outputFile);
-            t.Close();
+            StreamWriter sw = File.CreateText(outputFile);
+            sw.Close();
         }
 
         File.WriteAllLines(outputFile, text, Encoding.UTF8);
@@ -196,13 +196,13 @@ public class LogManage : MonoBehaviour
                     string filePathBackup = filePath + "backup";
                     using (StreamReader sr = new StreamReader(File.OpenRead(filePath)))
                     {
-                        using (StreamWriter t = File.CreateText(filePathBackup))
+                        using (StreamWriter sw = File.CreateText(filePathBackup))
                         {
                             string line = string.Empty;
                             // The new file begins with two lines, the old length and the cut size,
                             // encrypted as the log lines are when a key is set.
-                            t.WriteLine(string.IsNullOrEmpty(key) ? sr.BaseStream.Length.ToString() : LanmeLor.Memory.EngineTools.EncryptDES(sr.BaseStream.Length.ToString(), key));
-                            t.WriteLine(string.IsNullOrEmpty(key) ? cutSize.ToString() : LanmeLor.Memory.EngineTools.EncryptDES(cutSize.ToString(), key));
+                            sw.WriteLine(string.IsNullOrEmpty(key) ? sr.BaseStream.Length.ToString() : LanmeLor.Memory.EngineTools.EncryptDES(sr.BaseStream.Length.ToString(), key));
+                            sw.WriteLine(string.IsNullOrEmpty(key) ? cutSize.ToString() : LanmeLor.Memory.EngineTools.EncryptDES(cutSize.ToString(), key));
                             while ((line = sr.ReadLine()) != null)
                             {
                                 // Position counts bytes the reader has buffered, not bytes of
@@ -210,7 +210,7 @@ public class LogManage : MonoBehaviour
                                 // near cutSize.
                                 if (sr.BaseStream.Position > cutSize)
                                 {
-                                    t.WriteLine(line);
+                                    sw.WriteLine(line);
                                 }
                             }
                         }
