@@ -64,13 +64,13 @@ public static class StringUtil
     {
         MD5CryptoServiceProvider MD5 = new MD5CryptoServiceProvider();
         // 先進行一次MD5的HASH  
-        byte[] hashValue_1 = MD5.ComputeHash(value);
+        byte[] hashValue = MD5.ComputeHash(value);
         string hashStr = string.Empty;
         // 再進行HEX,大寫的  
-        for (int i = 0; i < hashValue_1.Length; i++)
+        for (int i = 0; i < hashValue.Length; i++)
         {
             // Convert.ToString(b, 16) drops the leading zero, so 0x0A gives "a", padded to "0A".
-            hashStr += Convert.ToString(hashValue_1[i], 16).ToUpper().PadLeft(2, '0');
+            hashStr += Convert.ToString(hashValue[i], 16).ToUpper().PadLeft(2, '0');
         }
         return hashStr.PadLeft(32, '0');
     }
@@ -97,7 +97,7 @@ public static class StringUtil
     /// <returns></returns>
     public static string ToMD5(this string value)
     {
-        return ((UTF8Encoding.UTF8).GetBytes(value)).ToMD5();
+        return Encoding.UTF8.GetBytes(value).ToMD5();
     }
 
     public static string Get8Char(this string value)
