@@ -211,17 +211,9 @@ public class GoogleCashFlow : AbstractCashFlow {
         Debug.Log("[googleIAB] purchaseFailedEvent: " + error);
         Debug.Log("[googleIAB] purchaseFailedEvent response: " + response);
 
-        if (uiVip == null)
+        if (UIVip != null)
         {
-            uiVip = GameObject.Find("UIVIP");
-            if (uiVip != null)
-            {
-                uiVip.SendMessage("CloseWait");
-            }
-        }
-        else
-        {
-            uiVip.SendMessage("CloseWait");
+            UIVip.SendMessage("CloseWait");
         }
 
         GoogleIAB.queryInventory(ProductIDs.ToArray());
@@ -250,17 +242,9 @@ public class GoogleCashFlow : AbstractCashFlow {
 
         GoogleIAB.queryInventory(ProductIDs.ToArray());
 
-        if (uiVip == null)
+        if (UIVip != null)
         {
-            uiVip = GameObject.Find("UIVIP");
-            if (uiVip != null)
-            {
-                uiVip.SendMessage("CloseWait");
-            }
-        }
-        else
-        {
-            uiVip.SendMessage("CloseWait");
+            UIVip.SendMessage("CloseWait");
         }
 
         if (MobileCashFlowResult != null)
